@@ -57,7 +57,7 @@ namespace MessageCenter
                     strsql += " select * from ( ";
                     strsql += " select top " + topnum + " id from Messageaccept ";
                     strsql += " where (Accept ='" + name + "' or Accept='" + dept + "')";
-                    strsql += " and (ShowBeforeRemind='1' or (ShowBeforeRemind='0' and RemindDate>='" + currentDate + "'))";
+                    strsql += " and (ShowBeforeRemind='1' or (ShowBeforeRemind='0' and RemindDate<='" + currentDate + "'))";
                     strsql += " order by id desc";
                     strsql += " ) as b";
                     strsql += " )";

@@ -477,6 +477,7 @@ namespace MessageCenter
             DataTable dt = ds.Tables["list"];
             Dept = dt.Rows[0]["Dept"].ToString();
             SeeRegion = dt.Rows[0]["SeeRegion"].ToString();
+            InSide = dt.Rows[0]["InSide"].ToString();
             if (SeeRegion == "1")
             {
                 btnEdit.Visible = true;

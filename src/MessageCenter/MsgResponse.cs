@@ -118,14 +118,14 @@ namespace MessageCenter
 			{
 				mContent=value;
 				txtContent.Text=mContent;
-				PalResize(txtContent.Text,52);
+				this.Height=PalResize(txtContent.Text,52);
 			}
 		}
 
 		/// <summary>
 		/// 根据消息内容调整界面大小
 		/// </summary>
-		private void PalResize(string txt,int ByteNum)
+		internal static int PalResize(string txt,int ByteNum)
 		{
 			string tmpStr=txt;
 			int contenlen,lines=0;
@@ -158,7 +158,7 @@ namespace MessageCenter
 			lines=lines+1;
 			//控制大小
 			double inteval=lines*16.7;
-			this.Height=21+(int)(inteval);
+			return 21+(int)(inteval);
 		}
 
 		#region 事件触发函数
@@ -186,15 +186,21 @@ namespace MessageCenter
 				return;
 			if(opname.CompareTo(Response)==0)
 				return;
-			string msgid=MsgID.ToString();
-			string reno=ReNo.ToString();
+			WriteRead(MsgID.ToString()," and ReNo="+ReNo.ToString(),ReNo.ToString(),opname);
+		}
+
+		/// <summary>
+		/// 写入阅读记录(已写过的不再写)
+		/// </summary>
+		internal static void WriteRead(string msgid,string renoWhere,string reno,string opname)
+		{
 			string name=opname.Replace("'","''");
 
 			try
 			{
 				DBclass dbc=new DBclass();
 				string strsql="select Name from MessageRead where ID="+msgid;
-				strsql=strsql+" and ReNo="+reno+" and Name='"+name+"'";
+				strsql=strsql+renoWhere+" and Name='"+name+"'";
 				DataSet myds=new DataSet();
 				dbc.FillDataSet(strsql,myds,"name");
 				if(myds.Tables["name"].Rows.Count<1)

@@ -10,11 +10,11 @@ namespace _3DES
         /// <summary>
         /// 3DES Key
         /// </summary>
-        private string sKey = "YOUR_3DES_KEY_BASE64";
+        private string sKey = "g/c8z1Y8DHquo812/+wdnH5J3UdKrH8i";
         /// <summary>
         /// 3DES IV
         /// </summary>
-        private string sIV = "YOUR_3DES_IV_BASE64";
+        private string sIV = "9p7HnPO1xkw=";
         /// <summary>
         /// provider
         /// </summary>

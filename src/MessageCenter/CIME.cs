@@ -1,0 +1,32 @@
+using System;
+using System.Windows.Forms;
+
+namespace MessageCenter
+{
+	/// <summary>
+	/// 输入法控制
+	/// </summary>
+	public class CIME
+	{
+		/// <summary>
+		/// 打开窗体中文本框的输入法
+		/// </summary>
+		/// <param name="frm">窗体</param>
+		public static void SetIme(Form frm)
+		{
+			SetIme((Control)frm);
+		}
+
+		private static void SetIme(Control parent)
+		{
+			foreach(Control ctl in parent.Controls)
+			{
+				if(ctl is TextBoxBase)
+				{
+					ctl.ImeMode=ImeMode.On;
+				}
+				SetIme(ctl);
+			}
+		}
+	}
+}

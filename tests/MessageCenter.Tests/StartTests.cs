@@ -1,0 +1,28 @@
+using System.Windows.Forms;
+using Xunit;
+
+namespace MessageCenter.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void OpensForTheTempXmlUserWithHisVisibleMessages()
+        {
+            StandIn.Start("李四");
+            StandIn.Message("王五", "给技术部的通知", "技术部");
+            StandIn.Message("王五", "私有消息", "王五", isPrivate: "1");
+            Ui.Run(() =>
+            {
+                var frm = new FrmMsgCenter();
+                frm.Show();
+                Application.DoEvents();
+                var tv = Ui.Find<TreeView>(frm, "tvMsg");
+                Assert.Equal(new[] { "给技术部的通知" }, new[] { tv.Nodes[0].Text });
+                Assert.Single(tv.Nodes);
+                Assert.False(Ui.Find<Button>(frm, "btnEdit").Visible);
+                Assert.NotEmpty(Ui.Find<Panel>(frm, "palMsg").Controls);
+                frm.Close();
+            });
+        }
+    }
+}
