@@ -106,12 +106,12 @@ namespace MessageCenter
 			// colTime
 			// 
 			this.colTime.Text = "时间";
-			this.colTime.Width = 130;
+			this.colTime.Width = 140;
 			// 
 			// colContent
 			// 
 			this.colContent.Text = "内容";
-			this.colContent.Width = 220;
+			this.colContent.Width = 210;
 			// 
 			// label1
 			// 

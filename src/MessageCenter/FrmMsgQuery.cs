@@ -158,7 +158,6 @@ namespace MessageCenter
 			this.btnQuery.Size = new System.Drawing.Size(76, 21);
 			this.btnQuery.TabIndex = 8;
 			this.btnQuery.Text = "查询";
-			this.btnQuery.UseVisualStyleBackColor = true;
 			this.btnQuery.Click += new System.EventHandler(this.btnQuery_Click);
 			// 
 			// btnExit
@@ -169,7 +168,6 @@ namespace MessageCenter
 			this.btnExit.Size = new System.Drawing.Size(76, 21);
 			this.btnExit.TabIndex = 9;
 			this.btnExit.Text = "返回";
-			this.btnExit.UseVisualStyleBackColor = true;
 			this.btnExit.Click += new System.EventHandler(this.btnExit_Click);
 			// 
 			// FrmMsgQuery

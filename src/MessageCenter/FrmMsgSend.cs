@@ -252,7 +252,6 @@ namespace MessageCenter
 			this.btnSend.Size = new System.Drawing.Size(76, 21);
 			this.btnSend.TabIndex = 17;
 			this.btnSend.Text = "发布";
-			this.btnSend.UseVisualStyleBackColor = true;
 			this.btnSend.Click += new System.EventHandler(this.btnSend_Click);
 			// 
 			// btnExit
@@ -263,7 +262,6 @@ namespace MessageCenter
 			this.btnExit.Size = new System.Drawing.Size(76, 21);
 			this.btnExit.TabIndex = 18;
 			this.btnExit.Text = "返回";
-			this.btnExit.UseVisualStyleBackColor = true;
 			this.btnExit.Click += new System.EventHandler(this.btnExit_Click);
 			// 
 			// FrmMsgSend
@@ -365,8 +363,8 @@ namespace MessageCenter
 			}
 			try
 			{
-				string strsql="insert into MessageList (Type,Content,Send,IsPrivate,NeedResponse,RemindDate,RemindDateEnd,ShowBeforeRemind,OpenCrop,InsideMsg)values(";
-				strsql=strsql+"@Type,@Content,@Send,@IsPrivate,@NeedResponse,@RemindDate,@RemindDateEnd,@ShowBeforeRemind,@OpenCrop,@InsideMsg);select SCOPE_IDENTITY()";
+				string strsql="insert into MessageList (Type,Content,Send,IsPrivate,NeedResponse,RemindDate,RemindDateEnd,ShowBeforeRemind,OpenCrop,InsideMsg)"
+					+"values(@Type,@Content,@Send,@IsPrivate,@NeedResponse,@RemindDate,@RemindDateEnd,@ShowBeforeRemind,@OpenCrop,@InsideMsg);select SCOPE_IDENTITY()";
 				dbc.SqlComm.Parameters.Clear();
 				dbc.SqlComm.Parameters.AddWithValue("@Type",cboType.SelectedIndex.ToString());
 				dbc.SqlComm.Parameters.AddWithValue("@Content",txtContent.Text.Trim());
@@ -395,19 +393,19 @@ namespace MessageCenter
 		/// <summary>
 		/// 写入消息接收人
 		/// </summary>
-		private void InsertAccept(int id,CheckedListBox.CheckedItemCollection items,object remindDate,object remindDateEnd,string showBefore)
+		private void InsertAccept(int id,CheckedListBox.CheckedItemCollection items,object rd,object rde,string sb)
 		{
-			string strsql="insert into MessageAccept (ID,Accept,IsRemind,RemindDate,RemindDateEnd,ShowBeforeRemind)values(";
-			strsql=strsql+"@ID,@Accept,@IsRemind,@RemindDate,@RemindDateEnd,@ShowBeforeRemind)";
+			string strsql="insert into MessageAccept (ID,Accept,IsRemind,RemindDate,RemindDateEnd,ShowBeforeRemind)"
+				+"values(@ID,@Accept,@IsRemind,@RemindDate,@RemindDateEnd,@ShowBeforeRemind)";
 			foreach(object item in items)
 			{
 				dbc.SqlComm.Parameters.Clear();
 				dbc.SqlComm.Parameters.AddWithValue("@ID",id);
 				dbc.SqlComm.Parameters.AddWithValue("@Accept",item.ToString());
 				dbc.SqlComm.Parameters.AddWithValue("@IsRemind","0");
-				dbc.SqlComm.Parameters.AddWithValue("@RemindDate",remindDate);
-				dbc.SqlComm.Parameters.AddWithValue("@RemindDateEnd",remindDateEnd);
-				dbc.SqlComm.Parameters.AddWithValue("@ShowBeforeRemind",showBefore);
+				dbc.SqlComm.Parameters.AddWithValue("@RemindDate",rd);
+				dbc.SqlComm.Parameters.AddWithValue("@RemindDateEnd",rde);
+				dbc.SqlComm.Parameters.AddWithValue("@ShowBeforeRemind",sb);
 				dbc.UpdateCommand(strsql);
 			}
 		}

@@ -34,7 +34,7 @@ static class Program
             else { Console.Error.WriteLine("usage: SqlServer [--port N] [--db FILE] [--init SCRIPT.sql] [--trace]"); return 2; }
         }
         bool fresh = !File.Exists(db) || new FileInfo(db).Length == 0;
-        connStr = new SqliteConnectionStringBuilder { DataSource = db }.ToString();
+        connStr = new SqliteConnectionStringBuilder { DataSource = db, Pooling = false }.ToString();
         if (fresh && init != null)
         {
             try
@@ -49,7 +49,6 @@ static class Program
             catch (Exception e)
             {
                 Console.Error.WriteLine("init failed: " + e.Message);
-                SqliteConnection.ClearAllPools();
                 File.Delete(db);
                 return 1;
             }
@@ -76,6 +75,7 @@ static class Program
     static void Serve(TcpClient client)
     {
         using var _ = client;
+        client.NoDelay = true;
         using var conn = Open();
         var s = client.GetStream();
         int size = 4096;
@@ -112,7 +112,7 @@ static class Program
                 Send(s, o.ToArray(), size);
             }
         }
-        catch (Exception e) when (e is IOException or EndOfStreamException or ObjectDisposedException) { }
+        catch (Exception) { } // connection closed or unreadable: drop it
     }
 
     // one client message (it may span several packets; the last has status bit EOM)
@@ -134,15 +134,17 @@ static class Program
     // a tabular-result message, split into packets of the negotiated size
     static void Send(Stream s, byte[] data, int size)
     {
+        var o = new MemoryStream();
         int chunk = size - 8, id = 1;
         for (int off = 0; ; off += chunk)
         {
             int n = Math.Min(chunk, data.Length - off);
             bool last = off + n >= data.Length;
-            s.Write(new byte[] { 4, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0, (byte)id++, 0 });
-            s.Write(data, off, n);
-            if (last) return;
+            o.Write(new byte[] { 4, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0, (byte)id++, 0 });
+            o.Write(data, off, n);
+            if (last) break;
         }
+        s.Write(o.GetBuffer(), 0, (int)o.Length);
     }
 
     // length of ALL_HEADERS at the start of batch, RPC and transaction requests

@@ -61,8 +61,13 @@ namespace MessageCenter.Tests
         /// <summary>Logs in as name (temp.xml) and empties the message tables.</summary>
         public static void Start(string name)
         {
-            File.WriteAllText("temp.xml", "<Temp><Login><Name>" + name + "</Name><GH>1</GH></Login></Temp>");
+            Login(name);
             Exec("delete from MessageList; delete from MessageAccept; delete from MessageRead; delete from ResponseList");
+        }
+
+        public static void Login(string name)
+        {
+            File.WriteAllText("temp.xml", "<Temp><Login><Name>" + name + "</Name><GH>1</GH></Login></Temp>");
         }
 
         public static int Exec(string sql)
@@ -122,7 +127,8 @@ namespace MessageCenter.Tests
                 handled.Add(f);
                 seen.Add(f.Text);
                 if (seen.Count == steps.Length) timer.Stop();
-                steps[seen.Count - 1](f);
+                Action<Form> step = steps[seen.Count - 1];
+                f.BeginInvoke(new Action(() => step(f)));
             };
             timer.Start();
             return seen;
