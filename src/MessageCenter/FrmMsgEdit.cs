@@ -190,10 +190,6 @@ namespace MessageCenter
 			txtContent.Text="";
 			DataSet ds=new DataSet();
 			dbc.FillDataSet(sqlstr,ds,"msg");
-			if(!ds.Tables.Contains("msg"))
-			{
-				return;
-			}
 			foreach(DataRow dr in ds.Tables["msg"].Rows)
 			{
 				ListViewItem item=new ListViewItem(dr["name"].ToString());

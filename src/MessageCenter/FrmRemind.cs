@@ -153,10 +153,6 @@ namespace MessageCenter
 			string strsql="select ID,Type,Send,SendTime,Content from MessageList where 1=1"+msgn+" order by ID desc";
 			DataSet ds=new DataSet();
 			dbc.FillDataSet(strsql,ds,"remind");
-			if(!ds.Tables.Contains("remind"))
-			{
-				return;
-			}
 			foreach(DataRow dr in ds.Tables["remind"].Rows)
 			{
 				string type=dr["Type"].ToString().Trim();

@@ -197,7 +197,6 @@ namespace MessageCenter
 			// 
 			this.panel1.BackColor = System.Drawing.Color.LightSteelBlue;
 			this.panel1.Controls.Add(this.chkRead);
-			this.panel1.Controls.Add(this.lblBackDoor);
 			this.panel1.Controls.Add(this.lblNeedResponse);
 			this.panel1.Controls.Add(this.lblSendTime);
 			this.panel1.Controls.Add(this.lblSend);
@@ -223,17 +222,17 @@ namespace MessageCenter
 			// 
 			this.lblBackDoor.AutoSize = true;
 			this.lblBackDoor.ForeColor = System.Drawing.Color.Red;
-			this.lblBackDoor.Location = new System.Drawing.Point(290, 4);
+			this.lblBackDoor.Location = new System.Drawing.Point(326, 4);
 			this.lblBackDoor.Name = "lblBackDoor";
 			this.lblBackDoor.Size = new System.Drawing.Size(29, 12);
-			this.lblBackDoor.TabIndex = 3;
+			this.lblBackDoor.TabIndex = 0;
 			this.lblBackDoor.Text = "私有";
 			this.lblBackDoor.Visible = false;
 			// 
 			// lblNeedResponse
 			// 
 			this.lblNeedResponse.AutoSize = true;
-			this.lblNeedResponse.Location = new System.Drawing.Point(220, 4);
+			this.lblNeedResponse.Location = new System.Drawing.Point(252, 4);
 			this.lblNeedResponse.Name = "lblNeedResponse";
 			this.lblNeedResponse.Size = new System.Drawing.Size(65, 12);
 			this.lblNeedResponse.TabIndex = 2;
@@ -242,7 +241,7 @@ namespace MessageCenter
 			// lblSendTime
 			// 
 			this.lblSendTime.AutoSize = true;
-			this.lblSendTime.Location = new System.Drawing.Point(90, 4);
+			this.lblSendTime.Location = new System.Drawing.Point(76, 4);
 			this.lblSendTime.Name = "lblSendTime";
 			this.lblSendTime.Size = new System.Drawing.Size(125, 12);
 			this.lblSendTime.TabIndex = 1;
@@ -260,6 +259,7 @@ namespace MessageCenter
 			// lblAccept
 			// 
 			this.lblAccept.BackColor = System.Drawing.Color.AliceBlue;
+			this.lblAccept.Controls.Add(this.lblBackDoor);
 			this.lblAccept.Dock = System.Windows.Forms.DockStyle.Top;
 			this.lblAccept.Location = new System.Drawing.Point(0, 21);
 			this.lblAccept.Name = "lblAccept";
