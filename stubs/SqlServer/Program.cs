@@ -2,8 +2,7 @@
 // here). A small TDS 7.4 server on loopback that answers System.Data.SqlClient (Mono's) and keeps
 // the data in one SQLite file; Microsoft.Data.Sqlite does all SQL work, after the T-SQL forms
 // the project sends are rewritten for SQLite (see Translate). Not a general SQL Server.
-// Usage: dotnet SqlServer.dll [--port 1433] [--db FILE] [--init SCRIPT.sql] [--trace]
-//   --trace prints each statement as rewritten for SQLite.
+// Usage: dotnet SqlServer.dll [--port 1433] [--db FILE] [--init SCRIPT.sql]
 //   --init runs a T-SQL script (batches split on GO lines) when the database file is new.
 using System.Globalization;
 using System.Net;
@@ -15,7 +14,6 @@ using Microsoft.Data.Sqlite;
 static class Program
 {
     static string connStr;
-    static bool trace;
     static readonly object Gate = new();
     static readonly byte[] Coll = { 0x09, 0x04, 0xD0, 0x00, 0x34 }; // SQL_Latin1_General_CP1_CI_AS
     const RegexOptions I = RegexOptions.IgnoreCase;
@@ -30,8 +28,7 @@ static class Program
             if (v != null && args[i] == "--port") port = int.Parse(v);
             else if (v != null && args[i] == "--db") db = v;
             else if (v != null && args[i] == "--init") init = v;
-            else if (args[i] == "--trace") { trace = true; i--; }
-            else { Console.Error.WriteLine("usage: SqlServer [--port N] [--db FILE] [--init SCRIPT.sql] [--trace]"); return 2; }
+            else { Console.Error.WriteLine("usage: SqlServer [--port N] [--db FILE] [--init SCRIPT.sql]"); return 2; }
         }
         bool fresh = !File.Exists(db) || new FileInfo(db).Length == 0;
         connStr = new SqliteConnectionStringBuilder { DataSource = db, Pooling = false }.ToString();
@@ -98,7 +95,6 @@ static class Program
                         case 1: Batch(conn, Encoding.Unicode.GetString(msg, Skip(msg), msg.Length - Skip(msg)), null, w); break;
                         case 3: Rpc(conn, msg, w); break;
                         case 6: Done(w, 0x20, 0, 0); break; // ATTENTION
-                        case 14: Tran(conn, msg, w); break;
                         default: throw new NotSupportedException($"TDS packet type {type} not supported");
                     }
                 }
@@ -147,7 +143,7 @@ static class Program
         s.Write(o.GetBuffer(), 0, (int)o.Length);
     }
 
-    // length of ALL_HEADERS at the start of batch, RPC and transaction requests
+    // length of ALL_HEADERS at the start of batch and RPC requests
     static int Skip(byte[] m)
     {
         int n = m.Length >= 4 ? BitConverter.ToInt32(m, 0) : 0;
@@ -196,18 +192,6 @@ static class Program
         BVar(w, srv); BVar(w, ""); w.Write(1);
     }
 
-    // Transaction manager requests (SqlConnection.BeginTransaction/Commit/Rollback)
-    static void Tran(SqliteConnection c, byte[] m, BinaryWriter w)
-    {
-        int req = BitConverter.ToUInt16(m, Skip(m));
-        if (req != 5 && req != 7 && req != 8) throw new NotSupportedException($"transaction request {req} not supported");
-        lock (Gate) new SqliteCommand(req == 5 ? "begin" : req == 7 ? "commit" : "rollback", c).ExecuteNonQuery();
-        w.Write(new byte[] { 0xE3, 11, 0, (byte)(req == 5 ? 8 : req == 7 ? 9 : 10) });
-        if (req == 5) { w.Write((byte)8); w.Write(1L); w.Write((byte)0); }
-        else { w.Write((byte)0); w.Write((byte)8); w.Write(1L); }
-        Done(w, 0, 0, 0);
-    }
-
     // RPC: sp_executesql @stmt, @params, @p1... (other procedures are not supported)
     static void Rpc(SqliteConnection c, byte[] m, BinaryWriter w)
     {
@@ -236,23 +220,17 @@ static class Program
         byte t = r.ReadByte();
         switch (t)
         {
-            case 0x26: case 0x68: case 0x6D: case 0x6F: // INTN, BITN, FLTN, DATETIMN
+            case 0x26: // INTN
                 {
                     r.ReadByte();
                     var b = r.ReadBytes(r.ReadByte());
                     if (b.Length == 0) return null;
-                    if (t == 0x6D) return b.Length == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b);
-                    if (t == 0x6F)
-                        return (b.Length == 4
-                            ? new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b, 0)).AddMinutes(BitConverter.ToUInt16(b, 2))
-                            : new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b, 0)).AddMilliseconds(BitConverter.ToUInt32(b, 4) * 10 / 3.0))
-                            .ToString("yyyy-MM-dd HH:mm:ss");
                     return b.Length switch { 1 => b[0], 2 => BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) };
                 }
-            case 0xE7: case 0xA7: case 0xA5: // NVARCHAR, VARCHAR, VARBINARY (also their (max) PLP forms)
+            case 0xE7: // NVARCHAR (also NVARCHAR(MAX), PLP)
                 {
                     int max = r.ReadUInt16();
-                    if (t != 0xA5) r.ReadBytes(5);
+                    r.ReadBytes(5);
                     byte[] d;
                     if (max == 0xFFFF)
                     {
@@ -267,15 +245,15 @@ static class Program
                         if (len == 0xFFFF) return null;
                         d = r.ReadBytes(len);
                     }
-                    return t == 0xE7 ? Str(d) : t == 0xA7 ? Encoding.Latin1.GetString(d) : d;
+                    return Str(d);
                 }
-            case 0x63: case 0x23: // NTEXT, TEXT
+            case 0x63: // NTEXT
                 {
                     r.ReadInt32(); r.ReadBytes(5);
                     int len = r.ReadInt32();
                     if (len == -1) return null;
                     var d = r.ReadBytes(len);
-                    return t == 0x63 ? Str(d) : Encoding.Latin1.GetString(d);
+                    return Str(d);
                 }
             default: throw new NotSupportedException($"parameter type 0x{t:X2} not supported");
         }
@@ -289,7 +267,6 @@ static class Program
             lock (Gate)
                 foreach (var st in Translate(sql, ps?.Select(p => p.Item1)))
                 {
-                    if (trace) Console.WriteLine("sql: " + st);
                     using var cmd = new SqliteCommand(st, c);
                     foreach (var (n, v) in ps ?? new()) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
                     using var rd = cmd.ExecuteReader();
@@ -381,10 +358,7 @@ static class Program
         s = Regex.Replace(s, @"\bint\s+identity\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+not\s+null)?\s+primary\s+key\b", "integer primary key autoincrement", I);
         s = Regex.Replace(s, @"\bdefault\s*(\(\s*)?getdate\s*\(\s*\)(?(1)\s*\))", $"default ({now})", I);
         s = Regex.Replace(s, @"\bconvert\s*\(\s*n?(?:var)?char\s*\(\s*(\d+)\s*\)\s*,\s*getdate\s*\(\s*\)\s*(?:,\s*\d+\s*)?\)", $"substr({now},1,$1)", I);
-        s = Regex.Replace(s, @"\bconvert\s*\(\s*n?(?:var)?char\s*\(\s*(\d+)\s*\)\s*,\s*([\w.]+)\s*(?:,\s*\d+\s*)?\)", "substr($2,1,$1)", I);
         s = Regex.Replace(s, @"\bgetdate\s*\(\s*\)", now, I);
-        s = Regex.Replace(s, @"\bisnull\s*\(", "ifnull(", I);
-        s = Regex.Replace(s, @"\blen\s*\(", "length(", I);
         s = Regex.Replace(s, @"\bsubstring\s*\(", "substr(", I);
         if (paramNames != null) // SQL Server parameter names ignore case, SQLite's don't
             s = Regex.Replace(s, @"(?<!@)@\w+", m => paramNames.FirstOrDefault(p => string.Equals(p, m.Value, StringComparison.OrdinalIgnoreCase)) ?? m.Value);
