@@ -102,14 +102,15 @@ namespace MessageCenter.Tests
 
     static class Ui
     {
-        /// <summary>Runs the test's body on a thread of its own, where its forms live.</summary>
+        /// <summary>Runs the test's body on a thread of its own, where its forms live; fails after a minute.</summary>
         public static void Run(Action body)
         {
             Exception error = null;
             var t = new Thread(() => { try { body(); } catch (Exception e) { error = e; } });
             t.SetApartmentState(ApartmentState.STA);
+            t.IsBackground = true;
             t.Start();
-            t.Join();
+            if (!t.Join(TimeSpan.FromMinutes(1))) throw new TimeoutException("a form was left waiting");
             if (error != null) ExceptionDispatchInfo.Capture(error).Throw();
         }
 
