@@ -12,14 +12,9 @@ namespace MessageCenter
 		/// 打开窗体中文本框的输入法
 		/// </summary>
 		/// <param name="frm">窗体</param>
-		public static void SetIme(Form frm)
+		public static void SetIme(Control frm)
 		{
-			SetIme((Control)frm);
-		}
-
-		private static void SetIme(Control parent)
-		{
-			foreach(Control ctl in parent.Controls)
+			foreach(Control ctl in frm.Controls)
 			{
 				if(ctl is TextBoxBase)
 				{

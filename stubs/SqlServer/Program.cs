@@ -39,7 +39,7 @@ static class Program
                 using var c = Open();
                 using var tx = c.BeginTransaction();
                 foreach (var batch in Regex.Split(File.ReadAllText(init), @"^\s*GO\s*$", RegexOptions.Multiline | I))
-                    foreach (var st in Translate(batch, null))
+                    foreach (var st in Translate(batch))
                         new SqliteCommand(st, c, tx).ExecuteNonQuery();
                 tx.Commit();
             }
@@ -265,7 +265,7 @@ static class Program
         try
         {
             lock (Gate)
-                foreach (var st in Translate(sql, ps?.Select(p => p.Item1)))
+                foreach (var st in Translate(sql))
                 {
                     using var cmd = new SqliteCommand(st, c);
                     foreach (var (n, v) in ps ?? new()) cmd.Parameters.AddWithValue(n, v ?? DBNull.Value);
@@ -287,7 +287,7 @@ static class Program
     }
 
     // COLMETADATA, ROWs and DONE for one result set. Column types come from the values
-    // (integers INT or BIGINT, reals FLOAT, the rest NVARCHAR(4000), or NVARCHAR(MAX) when longer);
+    // (integers INT or BIGINT, the rest NVARCHAR(4000), or NVARCHAR(MAX) when longer);
     // a column without values is INT when declared int, else NVARCHAR.
     static void Results(SqliteDataReader rd, BinaryWriter w)
     {
@@ -303,14 +303,12 @@ static class Program
             try { decl = rd.GetDataTypeName(i); } catch (Exception) { }
             kind[i] = vals.Count == 0 ? (decl.Contains("int", StringComparison.OrdinalIgnoreCase) ? 'i' : 's')
                 : vals.All(v => v is long) ? (vals.All(v => (long)v == (int)(long)v) ? 'i' : 'l')
-                : vals.All(v => v is long or double) ? 'f'
                 : vals.Any(v => v is string x && x.Length > 4000 || v is byte[]) ? 'm' : 's';
             w.Write(0); w.Write((ushort)1); // user type, flags: nullable
             switch (kind[i])
             {
                 case 'i': w.Write((byte)0x26); w.Write((byte)4); break;
                 case 'l': w.Write((byte)0x26); w.Write((byte)8); break;
-                case 'f': w.Write((byte)0x6D); w.Write((byte)8); break;
                 default: w.Write((byte)0xE7); w.Write((ushort)(kind[i] == 's' ? 8000 : 0xFFFF)); w.Write(Coll); break;
             }
             string name = rd.GetName(i);
@@ -327,7 +325,6 @@ static class Program
                 {
                     case 'i': w.Write((byte)(nul ? 0 : 4)); if (!nul) w.Write((int)(long)v); break;
                     case 'l': w.Write((byte)(nul ? 0 : 8)); if (!nul) w.Write((long)v); break;
-                    case 'f': w.Write((byte)(nul ? 0 : 8)); if (!nul) w.Write(Convert.ToDouble(v)); break;
                     default:
                         var b = nul ? null : Encoding.Unicode.GetBytes(v is byte[] x ? Convert.ToHexString(x) : Convert.ToString(v, CultureInfo.InvariantCulture));
                         if (kind[i] == 's') { w.Write((ushort)(nul ? 0xFFFF : b.Length)); if (!nul) w.Write(b); }
@@ -344,7 +341,7 @@ static class Program
 
     // Rewrites a batch into SQLite statements. String literals are set aside first (each becomes
     // 'k') so nothing in them is touched, and put back at the end.
-    static List<string> Translate(string sql, IEnumerable<string> paramNames)
+    static List<string> Translate(string sql)
     {
         var lits = new List<string>();
         string s = Regex.Replace(sql, @"(?:(?<!\w)[Nn])?'(?:[^']|'')*'|--[^\n]*|/\*[\s\S]*?\*/", m =>
@@ -360,8 +357,6 @@ static class Program
         s = Regex.Replace(s, @"\bconvert\s*\(\s*n?(?:var)?char\s*\(\s*(\d+)\s*\)\s*,\s*getdate\s*\(\s*\)\s*(?:,\s*\d+\s*)?\)", $"substr({now},1,$1)", I);
         s = Regex.Replace(s, @"\bgetdate\s*\(\s*\)", now, I);
         s = Regex.Replace(s, @"\bsubstring\s*\(", "substr(", I);
-        if (paramNames != null) // SQL Server parameter names ignore case, SQLite's don't
-            s = Regex.Replace(s, @"(?<!@)@\w+", m => paramNames.FirstOrDefault(p => string.Equals(p, m.Value, StringComparison.OrdinalIgnoreCase)) ?? m.Value);
 
         // select [distinct] top N ... -> select [distinct] ... limit N, at the end of that select
         // (before the ')' closing its subquery); one followed by union etc. becomes a subquery
@@ -397,7 +392,7 @@ static class Program
         var list = new List<string>();
         foreach (var st in s.Split(';'))
         {
-            if (st.Trim() == "" || Regex.IsMatch(st, @"^\s*(set|use)\b", I)) continue; // SET options, USE db: nothing to do
+            if (st.Trim() == "") continue;
             list.Add(Regex.Replace(st.Trim(), @"'(\d+)'", m => lits[int.Parse(m.Groups[1].Value)]));
         }
         return list;

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -17,8 +18,7 @@ namespace MessageCenter.Tests
                 frm.Show();
                 Application.DoEvents();
                 var tv = Ui.Find<TreeView>(frm, "tvMsg");
-                Assert.Equal(new[] { "给技术部的通知" }, new[] { tv.Nodes[0].Text });
-                Assert.Single(tv.Nodes);
+                Assert.Equal("给技术部的通知", Assert.Single(tv.Nodes.Cast<TreeNode>()).Text);
                 Assert.False(Ui.Find<Button>(frm, "btnEdit").Visible);
                 Assert.NotEmpty(Ui.Find<Panel>(frm, "palMsg").Controls);
                 frm.Close();
