@@ -383,7 +383,8 @@ namespace MessageCenter
                     }
                 }
             }
-            msgm.Accept = acpst.Substring(0, acpst.Length - 1);
+            if (acpst != "") acpst = acpst.Substring(0, acpst.Length - 1);
+            msgm.Accept = acpst;
             if (srdst != "") srdst = srdst.Substring(0, srdst.Length - 1);
             dt = ds.Tables["remsg"];
             for (int i = 0; i < dt.Rows.Count; i++)

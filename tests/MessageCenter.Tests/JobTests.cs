@@ -79,6 +79,9 @@ namespace MessageCenter.Tests
                 Assert.Equal(from + "～" + to, remind.RemindDate);
                 Assert.Equal("李四", remind.Remind);
                 Assert.Equal("回复一", Ui.Find<Panel>(frm, "palMsg").Controls.OfType<MsgResponse>().Single().Content);
+                StandIn.Exec("delete from MessageAccept where ID=" + StandIn.Message("王五", "无接收人", "李四"));
+                Ui.Click(frm, "btnRefresh");
+                Assert.Equal("", Shown<MsgMain>(frm, "无接收人").Accept);
                 frm.Close();
             });
         }
