@@ -87,14 +87,14 @@ namespace MessageCenter
                 }
                 sqlstr = "select ResponseTime,Content from ResponseList where MsgID="
                     + msgid + " order by ResponseTime";
-                DataSet restlds = new DataSet();
-                dbc.FillDataSet(sqlstr, restlds, "remsg");
-               for(int j=0; j<restlds.Tables["remsg"].Rows.Count; j++)
+                DataSet responseds = new DataSet();
+                dbc.FillDataSet(sqlstr, responseds, "remsg");
+               for(int j=0; j<responseds.Tables["remsg"].Rows.Count; j++)
                {
-                    TreeNode ResearchNode = new TreeNode(restlds.Tables["remsg"].Rows[j]["Content"].ToString());
-                    tvMsg.Nodes[i].Nodes.Add(ResearchNode);
-                    ResearchNode.ImageIndex = 4;
-                    ResearchNode.SelectedImageIndex = 4;
+                    TreeNode ResponseNode = new TreeNode(responseds.Tables["remsg"].Rows[j]["Content"].ToString());
+                    tvMsg.Nodes[i].Nodes.Add(ResponseNode);
+                    ResponseNode.ImageIndex = 4;
+                    ResponseNode.SelectedImageIndex = 4;
                }
             }
             if (tvMsg.Nodes.Count > 0)
@@ -147,14 +147,14 @@ namespace MessageCenter
                 }
                 sqlstr = "select ResponseTime,Content from ResponseList where MsgID="
                     + msgid + " order by ResponseTime";
-                DataSet restlds = new DataSet();
-                dbc.FillDataSet(sqlstr, restlds, "remsg");
-                for (int j = 0; j < restlds.Tables["remsg"].Rows.Count; j++)
+                DataSet responseds = new DataSet();
+                dbc.FillDataSet(sqlstr, responseds, "remsg");
+                for (int j = 0; j < responseds.Tables["remsg"].Rows.Count; j++)
                 {
-                    TreeNode ResearchNode = new TreeNode(restlds.Tables["remsg"].Rows[j]["Content"].ToString());
-                    tvMsg.Nodes[i].Nodes.Add(ResearchNode);
-                    ResearchNode.ImageIndex = 4;
-                    ResearchNode.SelectedImageIndex = 4;
+                    TreeNode ResponseNode = new TreeNode(responseds.Tables["remsg"].Rows[j]["Content"].ToString());
+                    tvMsg.Nodes[i].Nodes.Add(ResponseNode);
+                    ResponseNode.ImageIndex = 4;
+                    ResponseNode.SelectedImageIndex = 4;
                 }
             }
             if (tvMsg.Nodes.Count > 0)
@@ -209,14 +209,14 @@ namespace MessageCenter
             //添加消息回复节点
             sqlstr = "select ResponseTime,Content from ResponseList where MsgID="
                 + ID + " order by ResponseTime";
-            DataSet restlds = new DataSet();
-            dbc.FillDataSet(sqlstr, restlds, "remsg");
-            for (int j = 0; j < restlds.Tables["remsg"].Rows.Count; j++)
+            DataSet responseds = new DataSet();
+            dbc.FillDataSet(sqlstr, responseds, "remsg");
+            for (int j = 0; j < responseds.Tables["remsg"].Rows.Count; j++)
             {
-                TreeNode ResearchNode = new TreeNode(restlds.Tables["remsg"].Rows[j]["Content"].ToString());
-                Child.Nodes.Add(ResearchNode);
-                ResearchNode.ImageIndex = 4;
-                ResearchNode.SelectedImageIndex = 4;
+                TreeNode ResponseNode = new TreeNode(responseds.Tables["remsg"].Rows[j]["Content"].ToString());
+                Child.Nodes.Add(ResponseNode);
+                ResponseNode.ImageIndex = 4;
+                ResponseNode.SelectedImageIndex = 4;
             }
         }
 
@@ -269,14 +269,14 @@ namespace MessageCenter
                 //添加消息回复节点
                 sqlstr = "select ResponseTime,Content from ResponseList where MsgID="
                     + msgid + " order by ResponseTime";
-                DataSet restlds = new DataSet();
-                dbc.FillDataSet(sqlstr, restlds, "remsg");
-                for (int j = 0; j < restlds.Tables["remsg"].Rows.Count; j++)
+                DataSet responseds = new DataSet();
+                dbc.FillDataSet(sqlstr, responseds, "remsg");
+                for (int j = 0; j < responseds.Tables["remsg"].Rows.Count; j++)
                 {
-                    TreeNode ResearchNode = new TreeNode(restlds.Tables["remsg"].Rows[j]["Content"].ToString());
-                    tvMsg.Nodes[i].Nodes.Add(ResearchNode);
-                    ResearchNode.ImageIndex = 4;
-                    ResearchNode.SelectedImageIndex = 4;
+                    TreeNode ResponseNode = new TreeNode(responseds.Tables["remsg"].Rows[j]["Content"].ToString());
+                    tvMsg.Nodes[i].Nodes.Add(ResponseNode);
+                    ResponseNode.ImageIndex = 4;
+                    ResponseNode.SelectedImageIndex = 4;
                 }
             }
             if (tvMsg.Nodes.Count > 0)
@@ -366,34 +366,34 @@ namespace MessageCenter
             }
             dt = ds.Tables["accept"];
             string acpst = "";
-            string srdst = "";
+            string remindst = "";
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 acpst = acpst + dt.Rows[i]["Accept"].ToString() + ",";
                 if (dt.Rows[i]["IsRemind"].ToString() != "0")
                 {
-                    string rema = dt.Rows[i]["IsRemind"].ToString();
-                    if (rema.Length > 1)
+                    string isremind = dt.Rows[i]["IsRemind"].ToString();
+                    if (isremind.Length > 1)
                     {
-                        srdst = srdst + dt.Rows[i]["Accept"].ToString() + rema + ",";
+                        remindst = remindst + dt.Rows[i]["Accept"].ToString() + isremind + ",";
                     }
                     else
                     {
-                        srdst = srdst + dt.Rows[i]["Accept"].ToString() +  ",";
+                        remindst = remindst + dt.Rows[i]["Accept"].ToString() +  ",";
                     }
                 }
             }
             if (acpst != "") acpst = acpst.Substring(0, acpst.Length - 1);
             msgm.Accept = acpst;
-            if (srdst != "") srdst = srdst.Substring(0, srdst.Length - 1);
+            if (remindst != "") remindst = remindst.Substring(0, remindst.Length - 1);
             dt = ds.Tables["remsg"];
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 int ID=Convert.ToInt32(msgid);
-                int clew=Convert.ToInt32(dt.Rows[i]["ReNo"]);
+                int reno=Convert.ToInt32(dt.Rows[i]["ReNo"]);
 
                 //查询回复标签阅读情况
-                string sql1 = "select Reread=Name from MessageRead where ID=" + msgid + " and ReNo=" + clew.ToString() ;
+                string sql1 = "select Reread=Name from MessageRead where ID=" + msgid + " and ReNo=" + reno.ToString() ;
                 string rnl = "";
                 DataSet rnds = new DataSet();
                 dbc.FillDataSet(sql1, rnds, "msgread");
@@ -405,7 +405,7 @@ namespace MessageCenter
                 {
                     rnl = rnl.Substring(0, rnl.Length - 1);
                 }
-                MsgResponse msgr = new MsgResponse(ID,clew,opname);
+                MsgResponse msgr = new MsgResponse(ID,reno,opname);
                 msgr.Response = dt.Rows[i]["Response"].ToString();
                 msgr.ResponseTime = dt.Rows[i]["ResponseTime"].ToString();
                 if (rnl != "")
@@ -421,7 +421,7 @@ namespace MessageCenter
             }
             if (msgrem != null)
             {
-                msgrem.Remind = srdst;
+                msgrem.Remind = remindst;
                 msgrem.Parent = parent;
                 msgrem.Dock = DockStyle.Top;
             }
@@ -431,15 +431,15 @@ namespace MessageCenter
             {
                 sqlstr = "select ResponseTime,Content from ResponseList where MsgID="
                     + msgid + " order by ResponseTime";
-                DataSet restlds = new DataSet();
-                dbc.FillDataSet(sqlstr, restlds, "remsg");
+                DataSet responseds = new DataSet();
+                dbc.FillDataSet(sqlstr, responseds, "remsg");
                 selectNode.Nodes.Clear();
-                for (int j = 0; j < restlds.Tables["remsg"].Rows.Count; j++)
+                for (int j = 0; j < responseds.Tables["remsg"].Rows.Count; j++)
                 {
-                    TreeNode ResearchNode = new TreeNode(restlds.Tables["remsg"].Rows[j]["Content"].ToString());
-                    selectNode.Nodes.Add(ResearchNode);
-                    ResearchNode.ImageIndex = 4;
-                    ResearchNode.SelectedImageIndex = 4;
+                    TreeNode ResponseNode = new TreeNode(responseds.Tables["remsg"].Rows[j]["Content"].ToString());
+                    selectNode.Nodes.Add(ResponseNode);
+                    ResponseNode.ImageIndex = 4;
+                    ResponseNode.SelectedImageIndex = 4;
                 }
             }
         }
