@@ -344,7 +344,7 @@ namespace MessageCenter
             CurrentMainMsg = msgm;
             if (dt.Rows[0]["IsPrivate"].ToString() == "1")
             {
-                msgm.BackDoor = true;
+                msgm.IsPrivate = true;
             }
             msgm.Send = dt.Rows[0]["Send"].ToString();
             msgm.SendTime = dt.Rows[0]["SendTime"].ToString();

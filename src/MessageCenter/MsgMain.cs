@@ -14,7 +14,7 @@ namespace MessageCenter
 		private System.Windows.Forms.Label lblSend;
 		private System.Windows.Forms.Label lblSendTime;
 		private System.Windows.Forms.Label lblNeedResponse;
-		private System.Windows.Forms.Label lblBackDoor;
+		private System.Windows.Forms.Label lblPrivate;
 		private System.Windows.Forms.CheckBox chkRead;
 		private System.Windows.Forms.Label lblAccept;
 		private System.Windows.Forms.RichTextBox txtContent;
@@ -29,7 +29,7 @@ namespace MessageCenter
 		private string mNeedResponse="";
 		private string mAccept="";
 		private string mContent="";
-		private bool mBackDoor=false;
+		private bool mIsPrivate=false;
 		private string opname="";
 
 		public MsgMain(int id,string op)
@@ -138,16 +138,16 @@ namespace MessageCenter
 		/// <summary>
 		/// 私有消息
 		/// </summary>
-		public bool BackDoor
+		public bool IsPrivate
 		{
 			get
 			{
-				return mBackDoor;
+				return mIsPrivate;
 			}
 			set
 			{
-				mBackDoor=value;
-				lblBackDoor.Visible=mBackDoor;
+				mIsPrivate=value;
+				lblPrivate.Visible=mIsPrivate;
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace MessageCenter
 		{
 			this.panel1 = new System.Windows.Forms.Panel();
 			this.chkRead = new System.Windows.Forms.CheckBox();
-			this.lblBackDoor = new System.Windows.Forms.Label();
+			this.lblPrivate = new System.Windows.Forms.Label();
 			this.lblNeedResponse = new System.Windows.Forms.Label();
 			this.lblSendTime = new System.Windows.Forms.Label();
 			this.lblSend = new System.Windows.Forms.Label();
@@ -218,16 +218,16 @@ namespace MessageCenter
 			this.chkRead.UseVisualStyleBackColor = true;
 			this.chkRead.CheckedChanged += new System.EventHandler(this.chkRead_CheckedChanged);
 			// 
-			// lblBackDoor
+			// lblPrivate
 			// 
-			this.lblBackDoor.AutoSize = true;
-			this.lblBackDoor.ForeColor = System.Drawing.Color.Red;
-			this.lblBackDoor.Location = new System.Drawing.Point(326, 4);
-			this.lblBackDoor.Name = "lblBackDoor";
-			this.lblBackDoor.Size = new System.Drawing.Size(29, 12);
-			this.lblBackDoor.TabIndex = 0;
-			this.lblBackDoor.Text = "私有";
-			this.lblBackDoor.Visible = false;
+			this.lblPrivate.AutoSize = true;
+			this.lblPrivate.ForeColor = System.Drawing.Color.Red;
+			this.lblPrivate.Location = new System.Drawing.Point(326, 4);
+			this.lblPrivate.Name = "lblPrivate";
+			this.lblPrivate.Size = new System.Drawing.Size(29, 12);
+			this.lblPrivate.TabIndex = 0;
+			this.lblPrivate.Text = "私有";
+			this.lblPrivate.Visible = false;
 			// 
 			// lblNeedResponse
 			// 
@@ -259,7 +259,7 @@ namespace MessageCenter
 			// lblAccept
 			// 
 			this.lblAccept.BackColor = System.Drawing.Color.AliceBlue;
-			this.lblAccept.Controls.Add(this.lblBackDoor);
+			this.lblAccept.Controls.Add(this.lblPrivate);
 			this.lblAccept.Dock = System.Windows.Forms.DockStyle.Top;
 			this.lblAccept.Location = new System.Drawing.Point(0, 21);
 			this.lblAccept.Name = "lblAccept";
