@@ -136,9 +136,8 @@ namespace MessageCenter
 			{
 				myConn.Close();
 			}
-			catch(Exception err)
+			catch(Exception)
 			{
-				string er=err.Message.ToString();
 			}
 		}
 
@@ -241,8 +240,7 @@ namespace MessageCenter
 		public int UpdateCommand(string strsql)
 		{
 			myCommand.CommandText=strsql;
-			int result=myCommand.ExecuteNonQuery();
-			return result;
+			return myCommand.ExecuteNonQuery();
 		}
 
 		/// <summary>
@@ -275,8 +273,7 @@ namespace MessageCenter
 		public object GetSingleValue(string strsql)
 		{
 			myCommand.CommandText=strsql;
-			object result=myCommand.ExecuteScalar();
-			return result;
+			return myCommand.ExecuteScalar();
 		}
 
 
@@ -333,8 +330,7 @@ namespace MessageCenter
 		public string GetDate()
 		{
 			string strsql="select convert (varchar(20),getdate(),120)";
-			string ret=(string)GetSingleValue(strsql);
-			return ret;
+			return (string)GetSingleValue(strsql);
 		}
 
 	}

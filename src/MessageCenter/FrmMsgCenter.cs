@@ -282,8 +282,7 @@ namespace MessageCenter
             if (tvMsg.Nodes.Count > 0)
             {
                 tvMsg.Nodes[0].Expand();
-                TreeViewEventArgs te = new TreeViewEventArgs(tvMsg.Nodes[0]);
-                tvMsg_AfterSelect(null, te);
+                tvMsg_AfterSelect(null, new TreeViewEventArgs(tvMsg.Nodes[0]));
             }
         }
         /// <summary>
@@ -581,8 +580,7 @@ namespace MessageCenter
 
                 TreeNode tn = new TreeNode();
                 tn.Tag = MsgID;
-                TreeViewEventArgs te = new TreeViewEventArgs(tn);
-                tvMsg_AfterSelect(null, te);
+                tvMsg_AfterSelect(null, new TreeViewEventArgs(tn));
             }
         }//结束
 
@@ -709,8 +707,7 @@ namespace MessageCenter
 
         private void RemindMsg()
         {
-            string sqlstr = "";
-            sqlstr = "select distinct ID from MessageAccept where Accept='"+SqlText(opname)+"'";
+            string sqlstr = "select distinct ID from MessageAccept where Accept='"+SqlText(opname)+"'";
             sqlstr+= "  and substring (RemindDate,1,10)<=convert(varchar(10), getdate(), 120)";
             sqlstr+="  and substring (RemindDateEnd,1,10)>=convert(varchar(10), getdate(), 120)";
             sqlstr+="   and IsRemind='0'";

@@ -175,8 +175,7 @@ namespace MessageCenter
 		#region 事件处理函数
 		private void linkEdit_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
-			ReMsgEventArgs textChange=new ReMsgEventArgs(mMsgID,mReNo);
-			OnReMsgEdit(textChange);
+			OnReMsgEdit(new ReMsgEventArgs(mMsgID,mReNo));
 		}
 		#endregion
 

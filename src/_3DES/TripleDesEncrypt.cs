@@ -85,7 +85,7 @@ namespace _3DES
             cs.FlushFinalBlock();
             cs.Close();
             //返回加密后的字符串
-            return Convert.ToBase64String(ms.ToArray()); ;
+            return Convert.ToBase64String(ms.ToArray());
         }
 
         /// <summary>
