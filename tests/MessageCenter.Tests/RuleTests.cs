@@ -7,24 +7,24 @@ using Xunit;
 
 namespace MessageCenter.Tests
 {
-    /// <summary>The rules that the jobs rest on.</summary>
+    /// <summary>The rules that the features rest on.</summary>
     public class RuleTests
     {
-        static int[] m;
+        static int[] messageIds;
 
-        /// <summary>The IDs that the list's "1=1"+clause selects, as m's indexes.</summary>
+        /// <summary>The IDs that the list's "1=1"+clause selects, as indexes into messageIds.</summary>
         static int[] Visible(string clause)
         {
             var ds = new DataSet();
             new DBclass().FillDataSet("select ID from MessageList where 1=1" + clause + " order by ID", ds, "t");
-            return ds.Tables["t"].Rows.Cast<DataRow>().Select(r => Array.IndexOf(m, Convert.ToInt32(r["ID"]))).ToArray();
+            return ds.Tables["t"].Rows.Cast<DataRow>().Select(r => Array.IndexOf(messageIds, Convert.ToInt32(r["ID"]))).ToArray();
         }
 
         static void Messages()
         {
             StandIn.Start("李四");
             string yesterday = "'" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd") + "'", tomorrow = "'" + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd") + "'";
-            m = new[]
+            messageIds = new[]
             {
                 StandIn.Message("王五", "私有给市场部", "市场部", isPrivate: "1"),
                 StandIn.Message("王五", "私有给技术部", "技术部", isPrivate: "1"),
@@ -91,13 +91,13 @@ namespace MessageCenter.Tests
             int other = StandIn.Message("王五", "别人发的", "技术部");
             Ui.Run(() =>
             {
-                var frm = JobTests.Open();
-                Ui.Find<CheckBox>(JobTests.Shown<MsgMain>(frm, "自己发的"), "chkRead").Checked = true;
+                var frm = FeatureTests.Open();
+                Ui.Find<CheckBox>(FeatureTests.Shown<MsgMain>(frm, "自己发的"), "chkRead").Checked = true;
                 Ui.Find<CheckBox>(Ui.Find<Panel>(frm, "palMsg").Controls.OfType<MsgResponse>().Single(), "chkRead").Checked = true;
                 Assert.Equal(0, StandIn.Scalar("select count(*) from MessageRead"));
                 for (int i = 0; i < 2; i++)
                 {
-                    var read = Ui.Find<CheckBox>(JobTests.Shown<MsgMain>(frm, "别人发的"), "chkRead");
+                    var read = Ui.Find<CheckBox>(FeatureTests.Shown<MsgMain>(frm, "别人发的"), "chkRead");
                     read.Checked = true;
                 }
                 Assert.Equal(1, StandIn.Scalar("select count(*) from MessageRead where ID=" + other));

@@ -7,8 +7,8 @@ using Xunit;
 
 namespace MessageCenter.Tests
 {
-    /// <summary>One test a job, through FrmMsgCenter and the dialogs it opens.</summary>
-    public class JobTests
+    /// <summary>One test a feature, through FrmMsgCenter and the dialogs it opens.</summary>
+    public class FeatureTests
     {
         internal static FrmMsgCenter Open()
         {
