@@ -184,11 +184,11 @@ namespace MessageCenter
 				XmlNode nodeb=node.SelectSingleNode("DataBase");//得到所需用的数据源
 				XmlNode nodec=node.SelectSingleNode("UserID");//得到用户ID
 				XmlNode noded=node.SelectSingleNode("PassWD");//得到密码
-				TripleDesEncrypt pj=new TripleDesEncrypt();
-				ConStr="user id="+pj.DecryptString(nodec.InnerText.ToString());
+				TripleDesEncrypt des=new TripleDesEncrypt();
+				ConStr="user id="+des.DecryptString(nodec.InnerText.ToString());
 				ConStr=ConStr+";data source="+nodea.InnerText.ToString();
 				ConStr=ConStr+";initial catalog="+nodeb.InnerText.ToString();
-				ConStr=ConStr+";password="+pj.DecryptString(noded.InnerText.ToString());
+				ConStr=ConStr+";password="+des.DecryptString(noded.InnerText.ToString());
 				ConStr=ConStr+";Connection Timeout=3";
 				return ConStr;
 			}

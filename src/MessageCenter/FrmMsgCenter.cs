@@ -306,11 +306,11 @@ namespace MessageCenter
             parent.Controls.Clear();
             string MsgReadSql = "select hasread=Name from MessageRead where ID="+msgid+" and ReNo is Null";
             string MsgReadT="";
-            DataSet MsgReaddt = new DataSet();
-            dbc.FillDataSet(MsgReadSql ,MsgReaddt ,"msgread");
-            for (int i = 0;i < MsgReaddt.Tables["msgread"].Rows.Count;i++)
+            DataSet MsgReadds = new DataSet();
+            dbc.FillDataSet(MsgReadSql ,MsgReadds ,"msgread");
+            for (int i = 0;i < MsgReadds.Tables["msgread"].Rows.Count;i++)
             {
-                MsgReadT = MsgReadT + MsgReaddt.Tables["msgread"].Rows[i]["hasread"].ToString() + ",";
+                MsgReadT = MsgReadT + MsgReadds.Tables["msgread"].Rows[i]["hasread"].ToString() + ",";
             }
             if(MsgReadT != "")
             {
